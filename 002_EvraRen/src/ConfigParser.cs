@@ -41,8 +41,8 @@ namespace EvraRen
 					string[] tokens=line.Split(',');
 					SiteInfo site=new SiteInfo();
 					site.ip=tokens[1];
-					// Port values outside the Int16 range throw and end parsing here.
-					site.port=Convert.ToInt16(tokens[2]);
+					// Port values outside the UInt16 range throw and end parsing here.
+					site.port=Convert.ToUInt16(tokens[2]);
 					site.username=tokens[3];
 					site.password=tokens[4];
 					site.sitecode=tokens[5];

@@ -28,13 +28,15 @@ namespace EvraRen
 
 		public static void Main()
 		{
-			// CodeBase is a URI. After GetDirectoryName it can begin with "file:\", which is
-			// stripped off to leave a plain path.
+			// CodeBase is a URI. After GetDirectoryName it begins with "file:\" on Windows and
+			// "file:" under Mono, which is stripped off to leave a plain path.
 			string path=Assembly.GetExecutingAssembly().GetName().CodeBase;
 			path=Path.GetDirectoryName(path);
 			if (path.StartsWith("file:\\")) 
 				path=path.Substring(6);
-			Globals.ApplicationPath=path+"\\";
+			else if (path.StartsWith("file:"))
+				path=path.Substring(5);
+			Globals.ApplicationPath=path+Path.DirectorySeparatorChar;
 
 			// Must run after ApplicationPath is set, because the constructor loads images and the
 			// config file from it.

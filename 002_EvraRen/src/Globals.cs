@@ -3,7 +3,7 @@ namespace EvraRen
 	class Globals
 	{
 		/// <summary>
-		/// Always ends with a backslash. Main sets it before any form is built.
+		/// Always ends with a directory separator. Main sets it before any form is built.
 		/// </summary>
 		public static string ApplicationPath;
 	}
