@@ -34,11 +34,11 @@ namespace EvraRen
 
 		}
 		/// <summary>
-		/// The check runs before the increment, so 16 can still step to 17.
+		/// Steps to a higher camera number, stopping at 16.
 		/// </summary>
 		protected void btnDownClick(object sender, System.EventArgs e)
 		{
-			if (ni.CameraNumber>16) return;
+			if (ni.CameraNumber>=16) return;
 			ni.CameraNumber++;
 			lblCameraNumber.Text=Convert.ToString(ni.CameraNumber);
 		}
@@ -56,6 +56,7 @@ namespace EvraRen
 		protected override void OnLoad(EventArgs e)
 		{
 			ni.FrameReady+=new CommInterface.UpdateImageEventHandler(UpdateImage);
+			ni.ConnectionLost+=new CommInterface.ConnectionLostEventHandler(ConnectionLost);
 		}
 		public void UpdateImage(Bitmap curFrame)
 		{
@@ -101,7 +102,7 @@ namespace EvraRen
 			this.pb.Parent=this;
 
 			this.lblCameraNumber=new Label();
-			this.lblCameraNumber.Bounds = new Rectangle(76, 180, 50, 60);
+			this.lblCameraNumber.Bounds = new Rectangle(76, 180, 90, 70);
 			this.lblCameraNumber.Font=new Font(FontFamily.GenericSansSerif,44f,FontStyle.Regular);
 			this.lblCameraNumber.BackColor=Color.FromArgb(208,208,208);
 			this.lblCameraNumber.Parent=this;
