@@ -19,6 +19,8 @@ public class CommInterfaceTests : IDisposable
 {
 	Process dvr;
 	List<string> printed=new List<string>();
+	CommInterface ni=new CommInterface();
+	ViewForm view;
 
 	static CommInterfaceTests()
 	{
@@ -66,11 +68,14 @@ public class CommInterfaceTests : IDisposable
 	}
 
 	/// <summary>
-	/// Connects and shows the view as ConnectForm does, and gives its first frame.
+	/// Connects to the stand-in on this camera and shows the view as ConnectForm does, and gives
+	/// its first frame.
 	/// </summary>
-	static Bitmap ConnectAndView(CommInterface ni, out ViewForm view)
+	Bitmap ConnectAndView(int camera)
 	{
 		Bitmap frame=null;
+		ni.Site=StartDvr("admin");
+		ni.CameraNumber=camera;
 		Assert.True(ni.Connect());
 		view=new ViewForm(ni);
 		ni.displayForm=view;
@@ -82,17 +87,15 @@ public class CommInterfaceTests : IDisposable
 
 	public void Dispose()
 	{
+		ni.Disconnect();
+		if (view!=null) view.Dispose();
 		if (dvr!=null && !dvr.HasExited) dvr.Kill();
 	}
 
 	[Fact]
 	public void ShowsTheChosenCameraUntilDisconnected()
 	{
-		CommInterface ni=new CommInterface();
-		ni.Site=StartDvr("admin");
-		ni.CameraNumber=3;
-		ViewForm view;
-		Bitmap frame=ConnectAndView(ni, out view);
+		Bitmap frame=ConnectAndView(3);
 		Assert.Equal(new Size(320, 240), frame.Size);
 		Assert.True(Printed("/SITE1/3.jpg 200"));
 
@@ -100,13 +103,11 @@ public class CommInterfaceTests : IDisposable
 		bool raised=false;
 		ni.FrameReady+=delegate { raised=true; };
 		Assert.False(PumpUntil(() => raised, 2));
-		view.Dispose();
 	}
 
 	[Fact]
 	public void ConnectRefusesAWrongPasswordAndThrowsWhenNoDvrAnswers()
 	{
-		CommInterface ni=new CommInterface();
 		ni.Site=StartDvr("wrong");
 		Assert.False(ni.Connect());
 		dvr.Kill();
@@ -117,24 +118,14 @@ public class CommInterfaceTests : IDisposable
 	[Fact]
 	public void ACameraPastTheDvrsCountGetsTheErrorImage()
 	{
-		CommInterface ni=new CommInterface();
-		ni.Site=StartDvr("admin");
-		ni.CameraNumber=5;
 		ni.ErrorImage=new Bitmap(1, 1);
-		ViewForm view;
-		Assert.Same(ni.ErrorImage, ConnectAndView(ni, out view));
-		ni.Disconnect();
-		view.Dispose();
+		Assert.Same(ni.ErrorImage, ConnectAndView(5));
 	}
 
 	[Fact]
 	public void StoppingTheDvrClosesTheView()
 	{
-		CommInterface ni=new CommInterface();
-		ni.Site=StartDvr("admin");
-		ni.CameraNumber=1;
-		ViewForm view;
-		ConnectAndView(ni, out view);
+		ConnectAndView(1);
 		dvr.Kill();
 		Assert.True(PumpUntil(() => view.IsDisposed));
 	}
@@ -149,15 +140,14 @@ public class CommInterfaceTests : IDisposable
 	[Fact]
 	public void UpAndDownStepTheCameraWithin1To16()
 	{
-		CommInterface ni=new CommInterface();
 		ni.CameraNumber=2;
-		ViewWithButtons view=new ViewWithButtons(ni);
-		Assert.Equal("1", view.Up());
-		Assert.Equal("1", view.Up());
+		ViewWithButtons buttons=new ViewWithButtons(ni);
+		view=buttons;
+		Assert.Equal("1", buttons.Up());
+		Assert.Equal("1", buttons.Up());
 		ni.CameraNumber=15;
-		Assert.Equal("16", view.Down());
-		Assert.Equal("16", view.Down());
+		Assert.Equal("16", buttons.Down());
+		Assert.Equal("16", buttons.Down());
 		Assert.Equal(16, ni.CameraNumber);
-		view.Dispose();
 	}
 }

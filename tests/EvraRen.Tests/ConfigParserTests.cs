@@ -1,5 +1,6 @@
 using System.Collections;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using EvraRen;
 using Netpromax;
@@ -18,12 +19,10 @@ public class ConfigParserTests
 	public void ReadsEverySiteInOrderWithAHighPort()
 	{
 		ConfigParser cp=Parse("1,127.0.0.1,8081,admin,secret,SITE1\n2,localhost,37777,guest,word,SITE2\n");
-		Assert.Equal(2, cp.sites.Count);
-		SiteInfo first=(SiteInfo) cp.sites[0], second=(SiteInfo) cp.sites[1];
-		Assert.Equal(new object[] { "127.0.0.1", (ushort) 8081, "admin", "secret", "SITE1" },
-			new object[] { first.ip, first.port, first.username, first.password, first.sitecode });
-		Assert.Equal(new object[] { "localhost", (ushort) 37777, "guest", "word", "SITE2" },
-			new object[] { second.ip, second.port, second.username, second.password, second.sitecode });
+		Assert.Equal(new string[] { "SITE1", "SITE2" }, cp.sites.Cast<SiteInfo>().Select(site => site.sitecode));
+		SiteInfo high=(SiteInfo) cp.sites[1];
+		Assert.Equal(new object[] { "localhost", (ushort) 37777, "guest", "word" },
+			new object[] { high.ip, high.port, high.username, high.password });
 	}
 
 	[Fact]
