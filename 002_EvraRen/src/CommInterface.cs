@@ -25,7 +25,7 @@ namespace Netpromax
 		public Bitmap ErrorImage;
 		public Form displayForm;
 
-		private bool running=false;
+		private volatile bool running=false;
 
 		/// <summary>
 		/// False when the DVR answers with an error (wrong user, password or site code); a DVR
