@@ -54,6 +54,7 @@ namespace EvraRen
 				}
 				
 			}
+			reader.Close();
 		}
 		
 	}
