@@ -75,6 +75,7 @@ namespace EvraRen
 		}
 		protected override void OnPaint(PaintEventArgs e)
 		{
+			if (bgBmp==null) return;
 			e.Graphics.DrawImage(
 				bgBmp, this.ClientRectangle,
 				new Rectangle(0, 0, bgBmp.Width, bgBmp.Height),
