@@ -102,6 +102,7 @@ namespace Oblelix
                 0 , 0 , tmpImage.Width , tmpImage.Height,   //source bitmap
                 GraphicsUnit.Pixel,
                 imageAttributes);  //no custom sturff
+            imageAttributes.Dispose();
 
             // Called after drawing, so base painting runs once the image is already on the
             // surface.
