@@ -96,7 +96,7 @@ namespace Oblelix
 
         //draw bitmap from file
             e.Graphics.DrawImage(
-                (Image) tmpImage,
+                tmpImage,
                 new Rectangle(0,0,
                  tmpImage.Width, tmpImage.Height),
                 0 , 0 , tmpImage.Width , tmpImage.Height,   //source bitmap
