@@ -40,8 +40,7 @@ namespace EvraRen
 
 			// Must run after ApplicationPath is set, because the constructor loads images and the
 			// config file from it.
-			ConnectForm test=new ConnectForm();
-			test.ShowDialog();
+			new ConnectForm().ShowDialog();
 		}
 
 		public ConnectForm()
@@ -98,9 +97,8 @@ namespace EvraRen
 					this.ni=new CommInterface();
 					if (this.ni!=null)
 					{
-						int snn=sn;
 						// This relies on lstSites and cp.sites sharing the same order.
-						this.ni.Site=(SiteInfo) cp.sites[snn];
+						this.ni.Site=(SiteInfo) cp.sites[sn];
 						// Every connection starts on camera 1.
 						this.ni.CameraNumber=1;
 						this.ni.ErrorImage=this.errImg;
